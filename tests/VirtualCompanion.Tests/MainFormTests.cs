@@ -26,8 +26,8 @@ public sealed class MainFormTests
     // The grip the user would press at this point of the window: the topmost child there.
     private static EdgeGrip GripAt(Form form, int x, int y) => (EdgeGrip)form.GetChildAtPoint(new Point(x, y));
 
-    private static void Raise(Control control, string method, EventArgs e) =>
-        control.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(control, new object[] { e });
+    private static void Raise(object target, string method, EventArgs e) =>
+        target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(target, new object[] { e });
 
     private static void Drag(EdgeGrip grip, int dx, int dy, bool release = true, MouseButtons button = MouseButtons.Left)
     {
@@ -117,6 +117,16 @@ public sealed class MainFormTests
         Assert.NotEqual(Later(), Later());
         bar.Running = false;
         Assert.Equal(Later(), Later());
+
+        // A new bar ticked by hand: at 4 px a tick the block passes the right edge of the 400 px
+        // bar at tick 101 and comes in again from the left, 26 px in at tick 140, so it covers
+        // x 100 while x 300 shows bare track.
+        using var fresh = new MainForm();
+        var still = fresh.Controls.OfType<LoadingBar>().Single();
+        var timer = typeof(LoadingBar).GetField("_timer", BindingFlags.Instance | BindingFlags.NonPublic)!.GetValue(still)!;
+        for (var i = 0; i < 140; i++) Raise(timer, "OnTick", EventArgs.Empty);
+        var row = Frame(still).Split(',');
+        Assert.NotEqual(row[300], row[100]);
     }
 
     [Fact]

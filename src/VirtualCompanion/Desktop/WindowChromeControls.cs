@@ -160,7 +160,7 @@ internal sealed class LoadingBar : Control
             _offset += 4f;
             // The block restarts fully left of the track once it has fully passed the right edge.
             // At 4 px per 30 ms a 400 px bar takes about 4 s per sweep.
-            if (_offset > Width + BlockWidth) _offset = -BlockWidth;
+            if (_offset > Width) _offset = -BlockWidth;
             Invalidate();
         };
     }
