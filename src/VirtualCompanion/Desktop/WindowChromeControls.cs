@@ -189,8 +189,7 @@ internal sealed class LoadingBar : Control
         var g = e.Graphics;
         g.Clear(BackColor);
         g.SmoothingMode = SmoothingMode.AntiAlias;
-        var height = Height / 2f;
-        using (var trackPath = RoundedRect(new RectangleF(0, 0, Width, Height), height))
+        using (var trackPath = RoundedRect(new RectangleF(0, 0, Width, Height), Height / 2f))
         using (var trackBrush = new SolidBrush(_trackColor))
         {
             g.FillPath(trackBrush, trackPath);
