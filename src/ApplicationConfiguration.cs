@@ -2,7 +2,7 @@ using System.Windows.Forms;
 
 internal static class ApplicationConfiguration
 {
-    /// <summary>Initialize member pour application to run.</summary>
+    /// <summary>Initialize the application to run.</summary>
     public static void Initialize()
     {
         Application.EnableVisualStyles();
